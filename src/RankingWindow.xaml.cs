@@ -575,15 +575,15 @@ namespace ChroniclesLauncher
         }
 
         /// <summary>
-        /// Ranks 1 to 3 get their own suffix and every other rank gets "th", e.g. 4 becomes "4th".
+        /// Ranks ending in 1, 2 or 3 get "st", "nd" or "rd" (11 to 13 excepted) and every other rank gets "th", e.g. 22 becomes "22nd".
         /// </summary>
         private static string GetRankSuffix(int rank)
         {
-            return rank switch
+            return (rank % 100 is 11 or 12 or 13 ? 0 : rank % 10) switch
             {
-                1 => "1st",
-                2 => "2nd",
-                3 => "3rd",
+                1 => rank + "st",
+                2 => rank + "nd",
+                3 => rank + "rd",
                 _ => rank + "th"
             };
         }
