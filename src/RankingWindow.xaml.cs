@@ -56,7 +56,7 @@ namespace ChroniclesLauncher
         /// Strips [PM], [GM] or [GH] in any letter case and anywhere in the name. Example: "[gm]
         /// Ace" becomes "Ace" after the Trim.
         /// </summary>
-        private static readonly Regex AuthorTagRegex =
+        private static readonly Regex StaffTagRegex =
             new Regex(@"\[(PM|GM|GH)\]", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         public GridLength Col2Width
@@ -238,7 +238,7 @@ namespace ChroniclesLauncher
             {
                 return string.Empty;
             }
-            return AuthorTagRegex.Replace(name, string.Empty).Trim();
+            return StaffTagRegex.Replace(name, string.Empty).Trim();
         }
 
         private static string GetInitial(string? value)
