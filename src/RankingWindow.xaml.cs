@@ -169,15 +169,15 @@ namespace ChroniclesLauncher
                     // Maps the remembered tab name back to its button so a refresh keeps the
                     // user's tab. These strings must match the Tag values of the tab buttons. An
                     // unknown name highlights TabLevel.
-                    Button tabToDefault = TabLevel;
-                    if (_activeTabName == "Divine") tabToDefault = TabDivine;
-                    else if (_activeTabName == "Gold") tabToDefault = TabGold;
-                    else if (_activeTabName == "Legions") tabToDefault = TabLegion;
-                    else if (_activeTabName == "Eudemons") tabToDefault = TabEudemon;
-                    else if (_activeTabName == "DivineEudemons") tabToDefault = TabDivineEudemon;
-                    else if (_activeTabName == "FactionWar") tabToDefault = TabFaction;
+                    Button activeTabButton = TabLevel;
+                    if (_activeTabName == "Divine") activeTabButton = TabDivine;
+                    else if (_activeTabName == "Gold") activeTabButton = TabGold;
+                    else if (_activeTabName == "Legions") activeTabButton = TabLegion;
+                    else if (_activeTabName == "Eudemons") activeTabButton = TabEudemon;
+                    else if (_activeTabName == "DivineEudemons") activeTabButton = TabDivineEudemon;
+                    else if (_activeTabName == "FactionWar") activeTabButton = TabFaction;
 
-                    SwitchTab(_activeTabName, tabToDefault);
+                    SwitchTab(_activeTabName, activeTabButton);
                     
                     LastUpdatedText.Text = $"Updated at {DateTime.Now:HH:mm:ss}";
                     // The overlay is hidden here on success and by ShowError on failure. After a
