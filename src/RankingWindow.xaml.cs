@@ -685,10 +685,9 @@ namespace ChroniclesLauncher
                 {
                     try
                     {
-                        var imageUri = new Uri(new Uri(apiBaseUrl), $"images/emojis/{code}/1.png").AbsoluteUri;
                         var bitmap = new BitmapImage();
                         bitmap.BeginInit();
-                        bitmap.UriSource = new Uri(imageUri);
+                        bitmap.UriSource = new Uri(new Uri(apiBaseUrl), $"images/emojis/{code}/1.png");
                         bitmap.CacheOption = BitmapCacheOption.OnLoad;
                         bitmap.EndInit();
 
