@@ -691,7 +691,7 @@ namespace ChroniclesLauncher
                         bitmap.CacheOption = BitmapCacheOption.OnLoad;
                         bitmap.EndInit();
 
-                        var image = new System.Windows.Controls.Image
+                        var image = new Image
                         {
                             Source = bitmap,
                             Width = 16,
