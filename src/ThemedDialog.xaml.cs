@@ -24,33 +24,33 @@ namespace ChroniclesLauncher
 
         public static void Show(Window owner, string title, string message, ThemedDialogKind kind = ThemedDialogKind.Info)
         {
-            var d = new ThemedDialog { Owner = owner };
-            d.HeaderTitleText.Text = title;
-            d.BodyText.Text         = message;
+            var dialog = new ThemedDialog { Owner = owner };
+            dialog.HeaderTitleText.Text = title;
+            dialog.BodyText.Text = message;
             switch (kind)
             {
                 case ThemedDialogKind.Success:
-                    d.HeaderTagText.Text = "SUCCESS";
-                    d.HeaderTagText.Foreground = new SolidColorBrush(Color.FromRgb(0x46, 0xDC, 0x78));
-                    d.OkButton.Background = new SolidColorBrush(Color.FromRgb(0x46, 0xDC, 0x78));
+                    dialog.HeaderTagText.Text = "SUCCESS";
+                    dialog.HeaderTagText.Foreground = new SolidColorBrush(Color.FromRgb(0x46, 0xDC, 0x78));
+                    dialog.OkButton.Background = new SolidColorBrush(Color.FromRgb(0x46, 0xDC, 0x78));
                     // Same brush instance, so border and fill always match.
-                    d.OkButton.BorderBrush = d.OkButton.Background;
-                    d.OkButton.Foreground = new SolidColorBrush(Color.FromRgb(0x05, 0x10, 0x08));
+                    dialog.OkButton.BorderBrush = dialog.OkButton.Background;
+                    dialog.OkButton.Foreground = new SolidColorBrush(Color.FromRgb(0x05, 0x10, 0x08));
                     break;
                 case ThemedDialogKind.Error:
-                    d.HeaderTagText.Text = "ERROR";
-                    d.HeaderTagText.Foreground = new SolidColorBrush(Color.FromRgb(0xFF, 0x6B, 0x6B));
-                    d.OkButton.Background = new SolidColorBrush(Color.FromRgb(0xFF, 0x6B, 0x6B));
-                    d.OkButton.BorderBrush = d.OkButton.Background;
+                    dialog.HeaderTagText.Text = "ERROR";
+                    dialog.HeaderTagText.Foreground = new SolidColorBrush(Color.FromRgb(0xFF, 0x6B, 0x6B));
+                    dialog.OkButton.Background = new SolidColorBrush(Color.FromRgb(0xFF, 0x6B, 0x6B));
+                    dialog.OkButton.BorderBrush = dialog.OkButton.Background;
                     break;
                 // Also catches any value outside the enum. Repeats the XAML defaults and leaves
                 // the OK button's orange styling as declared.
                 default:
-                    d.HeaderTagText.Text = "INFO";
-                    d.HeaderTagText.Foreground = new SolidColorBrush(Color.FromRgb(0xFF, 0x6A, 0x2D));
+                    dialog.HeaderTagText.Text = "INFO";
+                    dialog.HeaderTagText.Foreground = new SolidColorBrush(Color.FromRgb(0xFF, 0x6A, 0x2D));
                     break;
             }
-            d.ShowDialog();
+            dialog.ShowDialog();
         }
     }
 }
